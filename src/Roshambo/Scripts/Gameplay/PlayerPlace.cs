@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace Roshambo.Scripts.Gameplay
+{
+    public class PlayerPlace : DropPlace
+    {
+        [SerializeField] private GameplayManager gameplayManager;
+
+        void OnTriggerEnter2D(Collider2D obj)
+        {
+            if (obj.gameObject.tag == "Card")
+            { 
+              obj.gameObject.GetComponent<DragAndDrop>().SetTarget(this);  
+            }
+        }
+        
+        void OnTriggerExit2D(Collider2D obj)
+        {
+            if (obj.gameObject.tag == "Card")
+            {                
+                obj.gameObject.GetComponent<DragAndDrop>().ClearTarget(); 
+            }
+        }
+
+        public override void CardIsPlaced(DragAndDrop dropped)
+        {
+            Static.mouseCanDrag = false;
+            dropped.homePos = transform.localPosition;
+            Debug.Log($"Player places: {dropped.card.data}");
+            gameplayManager.player.place(dropped.card.data); //Put card in PlayerSlot
+            gameplayManager.playerCard = dropped.card;
+        }
+    }
+}
