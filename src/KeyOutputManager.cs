@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
+using Roshambo.Networking.API;
 
 using TMPro;
 /// <summary>

@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using Roshambo.Networking;
+using Roshambo.Networking.API;
 
 /// <summary>
 /// Login form: checks the input, asks whether to save the password, then signs in and hands the

@@ -9,6 +9,7 @@ using UnityEngine.Networking;
 using SimpleJSON;
 using Roshambo.Blockchain;
 using Roshambo.Networking;
+using Roshambo.Networking.API;
 
 /// <summary>
 /// Registration form: checks the fields, creates a wallet on a worker thread when needed, posts the

@@ -31,6 +31,11 @@ namespace Roshambo.Scripts.Gameplay
         {
             if (selectionGrid) dropZones = new List<DropZone>();
             loadGrid();
+            if (selectionGrid)
+            {
+                cardSelection = Static.playerData.nextCardSelection;
+                loadCards();
+            }
         }
         /// <summary>
         /// Loads the card grid.

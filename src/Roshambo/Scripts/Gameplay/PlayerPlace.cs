@@ -6,22 +6,6 @@ namespace Roshambo.Scripts.Gameplay
     {
         [SerializeField] private GameplayManager gameplayManager;
 
-        void OnTriggerEnter2D(Collider2D obj)
-        {
-            if (obj.gameObject.tag == "Card")
-            { 
-              obj.gameObject.GetComponent<DragAndDrop>().SetTarget(this);  
-            }
-        }
-        
-        void OnTriggerExit2D(Collider2D obj)
-        {
-            if (obj.gameObject.tag == "Card")
-            {                
-                obj.gameObject.GetComponent<DragAndDrop>().ClearTarget(); 
-            }
-        }
-
         public override void CardIsPlaced(DragAndDrop dropped)
         {
             Static.mouseCanDrag = false;
