@@ -16,7 +16,8 @@ using Object = UnityEngine.Object;
 /// input from standard input, one command a line:
 ///   show | type &lt;object&gt; &lt;text&gt; | click &lt;Component&gt;.&lt;Method&gt; [args] | drag &lt;card&gt; &lt;drop&gt;
 ///   hold &lt;object&gt; &lt;seconds&gt; | key &lt;KeyCode&gt; | wait &lt;seconds&gt; | quit
-/// An object is named by its path (or its end) as `show` prints it, or by its #number.
+/// An object is named by its path (or its end) as `show` prints it, or by its #number;
+/// name@n is the n-th (from 0) object of that name.
 /// Options: --server URL (game server; the chain is URL/eth), --data FILE (stored user data).
 /// </summary>
 static class Program
@@ -156,27 +157,30 @@ static class Program
         return parent == null ? go.name : Path(parent.gameObject) + "/" + go.name;
     }
 
+    /// <summary>An object by #number, or by path or path end; "name@2" is the third of that name.</summary>
     static GameObject Find(string name)
     {
+        var at = name.Split('@');
         var found = Runner.SceneObjects
             .Where(g => name.StartsWith("#") ? ids.TryGetValue(g, out var id) && "#" + id == name
-                : Path(g) == name || Path(g).EndsWith("/" + name))
-            .OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
+                : Path(g) == at[0] || Path(g).EndsWith("/" + at[0]))
+            .OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(at.Length > 1 ? int.Parse(at[1]) : 0).FirstOrDefault();
         if (found == null)
             throw new ArgumentException("no object " + name);
         return found;
     }
 
-    /// <summary>Calls what a button's OnClick would: a method of the first active component of that type.</summary>
+    /// <summary>Calls what a button's OnClick would: a method of a component of that type.</summary>
     static void Click(string target, string[] args)
     {
         var dot = target.LastIndexOf('.');
         var typeName = target.Substring(0, dot);
         var methodName = target.Substring(dot + 1);
-        var component = Runner.SceneObjects.Where(g => g.activeInHierarchy)
+        // An active component first; else a hidden one, as the Modal that every scene's menu button opens.
+        var component = Runner.SceneObjects.OrderBy(g => g.activeInHierarchy ? 0 : 1)
             .SelectMany(g => g.GetComponents<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == typeName);
         if (component == null)
-            throw new ArgumentException("no active " + typeName);
+            throw new ArgumentException("no " + typeName);
         var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .First(m => m.Name == methodName && (m.GetParameters().Length == args.Length
                 || m.GetParameters().Length == args.Length + 1 && typeof(Delegate).IsAssignableFrom(m.GetParameters().Last().ParameterType)));

@@ -93,7 +93,7 @@ public class GameMenuController : MonoBehaviour
     public void StartMatch() {
         // The lambda parameter shadows the field, so the assignment to null below clears the local
         // copy and leaves the field unchanged.
-        StartCoroutine(ServerManager.GetMatchData(nextMatch.id, (MatchData nextMatch) => {
+        StartCoroutine(ServerManager.GetMatchData(Static.nextMatch.id, (MatchData nextMatch) => {
             Static.currentMatch = nextMatch;
             nextMatch = null;
             SceneManager.LoadScene("Gameplay");

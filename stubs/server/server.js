@@ -281,14 +281,14 @@ io.on('connection', (socket) => {
         if (!u) return;
         let m = matches.find((x) => x.status === 'waiting' && x.player2 === '' && x.player1 !== u.username);
         if (m) m.player2 = u.username;
-        else m = newMatch(u.username);
+        else m = matches.find((x) => x.status === 'waiting' && x.player1 === u.username && x.player2 === '') || newMatch(u.username);
         socket.emit('new_match_response', matchDict(m));
     });
 
     socket.on('start_match', (arg) => {
         const u = user(arg), m = match(arg), n = u && m ? playerNumber(m, u.username) : 0;
         if (!n) return;
-        if (!m[`player${n}_joined`]) {
+        if (m.status === 'waiting' || !m[`player${n}_joined`]) {
             m[`player${n}_joined`] = true;
             m[`player${n}_layout`] = String(arg.card_pos_array);
         }

@@ -22,7 +22,7 @@ namespace Roshambo.Scripts.Gameplay
         }
         public Card dragCardToTarget(int position)
         {
-            Card card = grid.CardList[position];
+            Card card = grid.CardList.Find(c => c.data.position == position);
             card.SetSortingLayer("Card Grid");
             StartCoroutine(dragRoutine(card));
             return card;
@@ -30,7 +30,7 @@ namespace Roshambo.Scripts.Gameplay
 
         public void placeCardOnTarget(int position)
         {
-            Card card = grid.CardList[position];
+            Card card = grid.CardList.Find(c => c.data.position == position);
             card.SetSortingLayer("Card Grid");
             card.transform.position = target.transform.position;
         }

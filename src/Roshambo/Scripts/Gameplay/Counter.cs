@@ -16,7 +16,7 @@ namespace Roshambo.Scripts.Gameplay
         [SerializeField]
         private TextMeshProUGUI scissors;
 
-        void Start()
+        void Update()
         {
             UpdateCounter();
         }

@@ -190,9 +190,6 @@ namespace Roshambo.Scripts.Gameplay
         /// </summary>
         public void LoadOpponent()
         {
-            opponentCard = Static.opponentGrid.GetComponent<AutoCardDrag>().dragSimulateCard(5);
-            opponent.place(opponentCard.data);
-
             StartCoroutine(ServerManager.GetMatchData(match.id,
                 match =>
                 {
@@ -261,7 +258,8 @@ namespace Roshambo.Scripts.Gameplay
         /// </summary>
         public void EndRound()
         {
-            match.status = RSBE.MATCH_STATUS.BETWEEN_ROUNDS;
+            if (status == RSBE.MATCH_STATUS.BETWEEN_ROUNDS) return;
+            status = match.status = RSBE.MATCH_STATUS.BETWEEN_ROUNDS;
             Debug.Log("ROUND IS OVER!!");
             StartCoroutine(endRoundRoutine());
         }
