@@ -42,6 +42,7 @@ public class MatchListing : MonoBehaviour
     }
 
     public void QuitMatch() {
-
+        ServerManager.LeaveMatch(this.id);
+        Destroy(gameObject);
     }
 }

@@ -1,9 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Roshambo.Networking;
 
 /// <summary>
-/// Holds the reset confirmation form fields; submitting only logs a warning.
+/// Reset confirmation form: sends the mailed code and the new password for the stored email.
 /// </summary>
 public class ResetController : MonoBehaviour
 {
@@ -21,6 +22,22 @@ public class ResetController : MonoBehaviour
     private Spinner spinner;
 
     public void submitPressed() {
-        Debug.LogWarning("Submit Reset Confirmation (Not Implemented)");
+        // The same password checks as registration; the password is hashed as signin expects.
+        if (verifyCode.text == "") {
+            validationMessage.text = Lang.Say("reset_code_empty");
+        } else if (newPassword.text.Length < RSBE.PASSWORD_MIN_LENGTH) {
+            validationMessage.text = Lang.Say("password_length_error");
+        } else if (newPassword.text != passwordRepeat.text) {
+            validationMessage.text = Lang.Say("password_mismatch");
+        } else {
+            validationMessage.text = "";
+            submit.gameObject.SetActive(false);
+            spinner.Spin();
+            StartCoroutine(ServerManager.PasswordResetConfirmation(Static.email, verifyCode.text, Hasher.Hash(newPassword.text), (bool reset) => {
+                spinner.Stop();
+                submit.gameObject.SetActive(true);
+                validationMessage.text = Lang.Say(reset ? "reset_success" : "reset_failed");
+            }));
+        }
     }
 }

@@ -488,7 +488,7 @@ namespace Roshambo.Networking
             yield return null;
         }
 
-        public static IEnumerator PasswordResetConfirmation(string email, string code, string newPassword, Action callback)
+        public static IEnumerator PasswordResetConfirmation(string email, string code, string newPassword, Action<bool> callback)
         {
             var postData = new Dictionary<string, string>()
             {
@@ -522,7 +522,7 @@ namespace Roshambo.Networking
                 Debug.Log("Response " + req.responseCode);
             }
 
-            callback();
+            callback(req.responseCode == 201);
             yield return null;
         }
 
