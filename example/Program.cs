@@ -60,6 +60,7 @@ static class Program
             try
             {
                 Execute(command.Trim());
+                Runner.Frame(); // one input a frame, as a player's
             }
             catch (Exception e)
             {
@@ -179,9 +180,9 @@ static class Program
         // An active component first; else a hidden one, as the Modal that every scene's menu button opens.
         var component = Runner.SceneObjects.OrderBy(g => g.activeInHierarchy ? 0 : 1)
             .SelectMany(g => g.GetComponents<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == typeName);
-        if (component == null)
-            throw new ArgumentException("no " + typeName);
-        var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+        // A static class of the game (ServerManager) when no component has that name.
+        var type = component != null ? component.GetType() : typeof(Main).Assembly.GetTypes().First(t => t.Name == typeName);
+        var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .First(m => m.Name == methodName && (m.GetParameters().Length == args.Length
                 || m.GetParameters().Length == args.Length + 1 && typeof(Delegate).IsAssignableFrom(m.GetParameters().Last().ParameterType)));
         var parameters = method.GetParameters();
@@ -189,7 +190,7 @@ static class Program
         for (int i = 0; i < parameters.Length; i++)
             values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : Report(parameters[i].ParameterType);
         if (method.Invoke(method.IsStatic ? null : component, values) is IEnumerator routine)
-            component.StartCoroutine(routine);
+            (component ?? Static.routines).StartCoroutine(routine);
     }
 
     static object Convert(string arg, Type type)
