@@ -91,7 +91,9 @@ static class Program
             case "drag":
                 var card = Find(words[1]);
                 Runner.SendMessage(card, "OnMouseDown");
-                Runner.SendMessage(Find(words[2]), "OnTriggerEnter2D", card.GetComponent<Collider2D>());
+                // A card reaches the drop object only while it follows the mouse.
+                if (card.GetComponent<Roshambo.Scripts.Gameplay.Card>()?.held != false)
+                    Runner.SendMessage(Find(words[2]), "OnTriggerEnter2D", card.GetComponent<Collider2D>());
                 Runner.SendMessage(card, "OnMouseUp");
                 break;
             case "hold":
@@ -126,9 +128,9 @@ static class Program
             foreach (var c in go.GetComponents<Component>())
             {
                 if (c is TextMeshProUGUI tmp)
-                    parts.Add("\"" + tmp.text + "\"");
+                    parts.Add("\"" + tmp.text?.Replace("\n", "\\n") + "\"");
                 else if (c is Text text)
-                    parts.Add("\"" + text.text + "\"");
+                    parts.Add("\"" + text.text?.Replace("\n", "\\n") + "\"");
                 else if (c is TMP_InputField input)
                     parts.Add("[" + input.text + "]");
                 else if (c is SpriteRenderer sprite && sprite.sprite != null)
