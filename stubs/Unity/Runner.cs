@@ -8,9 +8,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -20,28 +18,28 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
+    public sealed class WaitForSecondsRealtime
     {
         internal readonly float seconds;
         public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitWhile : YieldInstruction
+    public sealed class WaitWhile
     {
         internal readonly Func<bool> predicate;
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     /// <summary>Completed from any thread; a coroutine yielding it resumes once done.</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal volatile bool done;
     }
@@ -139,23 +137,6 @@ namespace UnityEngine
             StepRoutines(false);
             StepRoutines(true);
             EndOfFrame();
-        }
-
-        /// <summary>Destroys everything, prefabs and kept objects too; keeps the scene registrations.</summary>
-        public static void Clear()
-        {
-            foreach (var g in objects.ToList()) Kill(g);
-            objects.Clear();
-            behaviours.Clear();
-            routines.Clear();
-            doomed.Clear();
-            sceneToLoad = null;
-            lock (gate)
-            {
-                posted.Clear();
-                pressed.Clear();
-                keysDown.Clear();
-            }
         }
 
         internal static void LoadScene(string name)
