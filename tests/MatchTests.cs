@@ -17,9 +17,9 @@ public class MatchTests
     /// <summary>Two games in one match's gameplay, the first one waiting when the second asks.</summary>
     static (Game, Game) Paired()
     {
-        var first = Waiting();
         var second = Game.Registered();
         second.SelectCards();
+        var first = Waiting();
         second.Do("click GameMenuController.NewMatchPressed", "click GameMenuController.PublicMatchPressed");
         Assert.True(first.Shows("OpponentName  \"" + second.Name + "\""));
         Assert.True(second.Shows("OpponentName  \"" + first.Name + "\""));
@@ -46,7 +46,7 @@ public class MatchTests
                 Assert.Contains("RoundText  \"ROUND " + round + "\"", a.Screen());
                 a.Do("drag playerGrid/Card(Clone)@" + moves[round - 1].Item1 + " playerPlace");
                 Assert.True(Game.Until(() => Regex.Matches(b.Output, a.Name + " has placed Card id: -").Count == round, 10));
-                b.Do("drag playerGrid/Card(Clone)@" + moves[round - 1].Item2 + " playerPlace");
+                b.Do("wait 0.5", "drag playerGrid/Card(Clone)@" + moves[round - 1].Item2 + " playerPlace");
                 if (round < 3)
                 {
                     Assert.True(a.Shows("GameMessage/message  \"" + Lang.Say("YOU WIN") + "\""));
