@@ -140,7 +140,7 @@ public class MainMenuController : MonoBehaviour
             }
             if(areYouSure.choice == 2) { 
                 // Empty strings are saved over the user data; RegisterMenu creates a new wallet
-                // only when walletAddress is exactly empty.
+                // only when walletAddress is empty (or null).
                 Static.email = "";
                 Static.username = "";
                 Static.walletAddress = "";

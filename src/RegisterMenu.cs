@@ -138,9 +138,9 @@ public class RegisterMenu : MonoBehaviour
         {
             resetWalletCreation();
         }
-        // A wallet is created only when the address is exactly empty; a null address skips
+        // A wallet is created when there is no address yet: empty, or null after an aborted
         // creation.
-        if(Static.walletAddress == "") {
+        if(string.IsNullOrEmpty(Static.walletAddress)) {
             walletCreation.Start();
             ShowValidationMessage(Lang.Say("creating_wallet"));
 

@@ -4,7 +4,8 @@ using TMPro;
 using Roshambo.Networking;
 
 /// <summary>
-/// Reset confirmation form: sends the mailed code and the new password for the stored email.
+/// Reset confirmation form: sends the mailed code and the new password for the email the code was
+/// requested for (else the stored one).
 /// </summary>
 public class ResetController : MonoBehaviour
 {
@@ -33,7 +34,7 @@ public class ResetController : MonoBehaviour
             validationMessage.text = "";
             submit.gameObject.SetActive(false);
             spinner.Spin();
-            StartCoroutine(ServerManager.PasswordResetConfirmation(Static.email, verifyCode.text, Hasher.Hash(newPassword.text), (bool reset) => {
+            StartCoroutine(ServerManager.PasswordResetConfirmation(Static.resetEmail ?? Static.email, verifyCode.text, Hasher.Hash(newPassword.text), (bool reset) => {
                 spinner.Stop();
                 submit.gameObject.SetActive(true);
                 validationMessage.text = Lang.Say(reset ? "reset_success" : "reset_failed");

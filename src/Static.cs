@@ -32,7 +32,11 @@ public static class Static
     public static string password;
     public static string sessionToken;
     /// <summary>
-    /// Empty (not null) means no wallet yet: RegisterMenu creates one only then.
+    /// The email the last password reset code was requested for (the reset form's account).
+    /// </summary>
+    public static string resetEmail;
+    /// <summary>
+    /// Empty, or null after an aborted creation, means no wallet yet: RegisterMenu creates one then.
     /// </summary>
     public static string walletAddress = "";
     public static string privateKey;

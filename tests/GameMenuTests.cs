@@ -131,12 +131,13 @@ public class GameMenuTests
     }
 
     [Fact]
-    public void Buying_a_card_from_the_admin_adds_it_to_the_refreshed_user_data()
+    public void Buying_a_card_from_the_admin_adds_it_to_the_refreshed_user_data_and_a_listing_reaches_the_market()
     {
         using (var game = Game.Registered())
         {
             game.Do("click GameMenuController.OpenMarketPlace", "click MarketFunctions.BuyCardFromAdmin 3", "wait 3",
                 "click MarketFunctions.PutTokenForAuction 1 100 DUTCH", "click ServerManager.RefreshUserdata", "wait 1");
+            Assert.True(Game.Until(() => Server.Log.Contains("contract enlist_token_for_auction(1, 100, " + RSBE.AuctionTypeToInt(RSBE.AUCTION.DUTCH) + ")"), 5));
             Assert.Contains("callback: True", game.Output);
             Assert.DoesNotContain("error:", game.Output);
             var data = Regex.Match(game.Output, "User Data JSON: .*\"SCISSORS\":\\[([0-9,]*)\\]").Groups[1].Value;

@@ -81,10 +81,13 @@ public class MenuTests
     }
 
     [Fact]
-    public void Reset_confirmation_sets_the_new_password_for_signin()
+    public void Reset_confirmation_sets_the_new_password_for_signin_on_a_device_with_no_stored_user()
     {
-        using (var game = Restarted(Game.Registered()))
+        var registered = Game.Registered();
+        registered.Dispose();
+        using (var game = new Game { Name = registered.Name })
         {
+            game.Do("click MainMenuController.ShowMenu LoginMenu");
             var code = RequestReset(game);
             game.Do("click Modal.Close", "click MainMenuController.ShowMenu ResetMenu", "type ResetMenu/newPassword newpass1",
                 "type ResetMenu/passwordRepeat newpass1", "click ResetController.submitPressed");
@@ -128,6 +131,12 @@ public class MenuTests
             Assert.Contains("Abort wallet creation", game.Output);
             Assert.Contains("LogRegWindow/Main/Register", game.Screen());
             Assert.DoesNotContain("abortuser", Server.Log);
+            // Registering again makes the wallet the aborted creation did not.
+            game.Do("click MainMenuController.OpenRegistration false", "click Modal.ChooseOption 2", "click Modal.Close",
+                "type RegisterMenu/username abortuser", "type RegisterMenu/email abortuser@example.com",
+                "type RegisterMenu/password secret1", "type RegisterMenu/passwordRepeat secret1", "click RegisterMenu.Register");
+            Assert.True(game.Shows("GameMenu/Counter/rock  \"5\"", 30));
+            Assert.Matches("\"walletAddress\": \"0x[0-9a-fA-F]{40}\",\\s*\"privateKey\": \"0x[0-9a-f]{64}\"", File.ReadAllText(game.Data));
         }
     }
 

@@ -74,8 +74,8 @@ namespace Roshambo.Blockchain
         }
 
         /// <summary>
-        /// Fills in an auction listing message, converting the auction type to its integer form
-        /// through RSBE.
+        /// Signs and sends an auction listing to the market contract, converting the auction type to
+        /// its integer form through RSBE.
         /// </summary>
         public static IEnumerator PutTokenForAuction(int id, int reservePrice, RSBE.AUCTION auctionType)
         {
@@ -84,9 +84,10 @@ namespace Roshambo.Blockchain
             ENLIST.Token_reserve_price = reservePrice;
             ENLIST.Auction_type = RSBE.AuctionTypeToInt(auctionType);
 
+            var enlistRequest = new TransactionSignedUnityRequest(Static.ethNetworkURL, Static.privateKey);
+            yield return enlistRequest.SignAndSendTransaction(ENLIST, ContractService.marketContractAddress);
 
-
-            yield return null;
+            Debug.Log("Auction listing txn hash:" + enlistRequest.Result);
         }
 
         void Awake()

@@ -478,6 +478,7 @@ namespace Roshambo.Networking
             if (req.responseCode == 201)
             {
                 SimpleJSON.JSONNode result = SimpleJSON.JSON.Parse(req.downloadHandler.text);
+                Static.resetEmail = email;
                 Debug.Log("Password Forgot Request : 201 :)");
             }
             else
