@@ -3,7 +3,8 @@ using UnityEngine;
 using Roshambo.Networking;
 
 /// <summary>
-/// Fills the active matches menu with one MatchListing row per match in Static.MatchHistory.
+/// Fills the active matches menu with one MatchListing row per match in Static.MatchHistory that is
+/// not over.
 /// </summary>
 public class ActiveMatchController : MonoBehaviour
 {
@@ -24,6 +25,8 @@ public class ActiveMatchController : MonoBehaviour
         Transform parent = container != null ? container : transform;
         foreach (MatchData match in Static.MatchHistory)
         {
+            if (match.status == RSBE.MATCH_STATUS.OVER)
+                continue;
             MatchListing listing = Instantiate(listingPrefab, parent);
             listing.LoadMatch(match);
             listings.Add(listing);

@@ -36,17 +36,23 @@ public class GameMenuTests
     }
 
     [Fact]
-    public void Public_match_needs_three_stars()
+    public void Public_match_needs_three_stars_and_a_stake_the_chain_takes()
     {
         using (var game = Game.Registered())
         {
             game.Do("click GameMenuController.OpenProfile", "wait 0.5");
             for (int i = 0; i < 8; i++)
                 game.Do("click Profile.TestTransfer", "wait 1");
-            game.Do("click Profile.BackButton", "wait 0.3", "click GameMenuController.OpenProfile");
-            Assert.True(game.Shows("Profile/stars  \"2\""));
             game.Do("click Profile.BackButton", "wait 0.3");
             game.SelectCards();
+            // The game still counts 10 stars; the chain, with 2, refuses the stake.
+            game.Do("click GameMenuController.PublicMatchPressed");
+            Assert.True(game.Shows(Lang.Say("star_transfer_fail_body")));
+            Assert.DoesNotContain("Pos Array", game.Output);
+            // The unpaid match is cancelled without giving stars back.
+            game.Do("click Modal.Close", "click MatchListing.QuitMatch", "wait 0.3", "click GameMenuController.OpenProfile");
+            Assert.True(game.Shows("Profile/stars  \"2\""));
+            game.Do("click Profile.BackButton", "wait 0.3");
             game.Do("click GameMenuController.PublicMatchPressed");
             Assert.Contains(Lang.Say("not_enough_stars_body") + "3", game.Screen());
         }

@@ -60,35 +60,67 @@ public class MatchTests
             Assert.True(b.Shows("ResultText  \"" + Lang.Say("YOU LOSE") + "\"", 15));
             a.Do("click ResultController.Exit");
             Assert.True(a.Shows("GameMenu/Counter/rock  \"4\""));
+            // Cards can be chosen for the next match.
+            a.Do("click GameMenuController.OpenCardSelect", "wait 0.3", "drag ROCK DropZone(Clone)@0");
+            Assert.Contains("selectionGrid/Card(Clone)/cardFace  sprite:ROCK", a.Screen());
         }
     }
 
+    static string Stars(Game game)
+    {
+        game.Do("click GameMenuController.OpenProfile");
+        var stars = "";
+        Assert.True(Game.Until(() => (stars = Regex.Match(game.Screen(), "Profile/stars  \"(\\d+)\"").Groups[1].Value) != "", 5));
+        game.Do("click Profile.BackButton", "wait 0.3");
+        return stars;
+    }
+
     [Fact]
-    public void Quitting_a_match_ends_it_for_both_players()
+    public void Quitting_a_match_ends_it_for_both_players_and_forfeits_the_quitters_stars()
     {
         var (a, b) = Paired();
         using (a)
         using (b)
         {
-            a.Do("click GameplayManager.quitMatch");
+            a.Do("drag playerGrid/Card(Clone)@0 playerPlace");
+            Assert.True(Game.Until(() => b.Output.Contains(a.Name + " has placed Card id: -"), 10));
+            b.Do("wait 0.5", "drag playerGrid/Card(Clone)@2 playerPlace");
+            Assert.True(Game.Until(() => Regex.Matches(a.Screen(), "playerGrid/Card\\(Clone\\)/cardFace").Count == 2, 10));
+            a.Do("drag playerGrid/Card(Clone)@0 playerPlace", "click GameplayManager.quitMatch");
+            Assert.Equal(2, Regex.Matches(a.Output, a.Name + " has placed Card id: \\d").Count);
             Assert.True(a.Shows("GameMenu/GameMode"));
             Assert.True(b.Shows("GameMenu/GameMode"));
+            // Each staked 3 of 10; the winner takes the quitter's 4 match stars to its own 2.
+            Assert.Equal("7", Stars(a));
+            Assert.Equal("13", Stars(b));
+            a.Do("click GameMenuController.OpenCardSelect", "wait 0.3", "drag ROCK DropZone(Clone)@0");
+            Assert.Contains("selectionGrid/Card(Clone)/cardFace  sprite:ROCK", a.Screen());
         }
     }
 
     [Fact]
-    public void Going_home_leaves_gameplay_and_the_matchs_row_enters_it_again()
+    public void Reentering_a_match_after_the_opponents_move_plays_the_round_on()
     {
         var (a, b) = Paired();
         using (a)
         using (b)
         {
-            a.Do("click GameplayManager.GoHome");
-            Assert.True(a.Shows("GameMenu/GameMode"));
-            a.Do("click GameMenuController.OpenActiveMatches");
-            Assert.True(a.Shows("MatchListing(Clone)/opponentName  \"" + b.Name + "\""));
-            a.Do("click MatchListing.EnterMatch");
-            Assert.True(a.Shows("OpponentName  \"" + b.Name + "\""));
+            a.Do("drag playerGrid/Card(Clone)@0 playerPlace");
+            b.Do("wait 0.5", "click GameplayManager.GoHome");
+            Assert.True(b.Shows("GameMenu/GameMode"));
+            b.Do("click GameMenuController.OpenActiveMatches");
+            Assert.True(b.Shows("MatchListing(Clone)/opponentName  \"" + a.Name + "\""));
+            b.Do("click MatchListing.EnterMatch");
+            Assert.True(b.Shows("OpponentName  \"" + a.Name + "\""));
+            Assert.True(Game.Until(() => b.Output.Contains(a.Name + " has placed Card id: -1,"), 10));
+            b.Do("drag playerGrid/Card(Clone)@2 playerPlace");
+            Assert.True(b.Shows("GameMessage/message  \"" + Lang.Say("YOU LOSE") + "\""));
+            Assert.Contains("opponentGrid/Card(Clone)/cardFace  sprite:ROCK", b.Screen());
+            Assert.True(a.Shows("GameMessage/message  \"" + Lang.Say("YOU WIN") + "\""));
+            Assert.True(Game.Until(() => Regex.Matches(b.Screen(), "playerGrid/Card\\(Clone\\)/cardFace").Count == 2, 10));
+            Assert.Contains("RoundText  \"ROUND 2\"", b.Screen());
+            b.Do("drag playerGrid/Card(Clone)@0 playerPlace");
+            Assert.True(Game.Until(() => Regex.Matches(a.Output, b.Name + " has placed Card id: -").Count == 2, 10));
         }
     }
 
@@ -105,13 +137,21 @@ public class MatchTests
     }
 
     [Fact]
-    public void Waiting_for_an_opponent_times_out_to_a_retry_dialog()
+    public void Waiting_for_an_opponent_times_out_to_a_retry_that_waits_again()
     {
+        var second = Game.Registered();
+        second.SelectCards();
+        using (second)
         using (var game = Waiting())
         {
             Assert.True(game.Shows(Lang.Say("no_opponent_body"), 15));
             Assert.Contains("optionButton1/text  \"" + Lang.Say("RETRY") + "\"", game.Screen());
-            game.Do("click Modal.ChooseOption 2", "click Modal.Close", "click GameMenuController.OpenActiveMatches", "click MatchListing.QuitMatch");
+            game.Do("click Modal.ChooseOption 1");
+            var screen = game.Screen();
+            Assert.Contains(Lang.Say("waiting_for_opponent"), screen);
+            Assert.DoesNotContain(Lang.Say("no_opponent_body"), screen);
+            second.Do("click GameMenuController.NewMatchPressed", "click GameMenuController.PublicMatchPressed");
+            Assert.True(game.Shows("OpponentName  \"" + second.Name + "\""));
         }
     }
 
@@ -126,6 +166,10 @@ public class MatchTests
             game.Do("click MatchListing.QuitMatch", "wait 0.3");
             Assert.DoesNotContain("MatchListing(Clone)", game.Screen());
             Assert.Contains("leave_match (" + game.Name + ")", Server.Log);
+            // The quit match stays out of the list, and its stake comes back.
+            game.Do("click GameMenuController.OpenActiveMatches", "wait 0.5");
+            Assert.DoesNotContain("MatchListing(Clone)", game.Screen());
+            Assert.Equal("10", Stars(game));
         }
     }
 

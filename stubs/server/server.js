@@ -204,14 +204,16 @@ function newMatch(player1) {
     return m;
 }
 
-// Ends a match with winner 0 (draw), 1 or 2; each player's account stars change by their match result.
+// Ends a match with winner 0 (draw), 1 or 2. A player joins after their stake (a star transfer) went
+// through, so each joined player is credited their match stars: a cancelled waiting match gives the stake back.
 function finishMatch(m, winner) {
     m.status = 'over';
     m.winner = String(winner);
     for (const n of [1, 2]) {
         const u = byName(m['player' + n]);
-        if (u) u.stars = Math.max(0, u.stars + m[`player${n}_stars`] - MATCH_STARS);
+        if (u && m[`player${n}_joined`]) u.stars += m[`player${n}_stars`];
     }
+    console.log(`  match ${m.gameid} over, winner ${winner}, stars ${m.player1_stars}:${m.player2_stars}`);
 }
 
 function resolveRound(m) {
@@ -322,7 +324,7 @@ io.on('connection', (socket) => {
         if (m.moves[1] && m.moves[2]) toUsers([m.player1, m.player2], 'round_results', resolveRound(m));
     });
 
-    // Leaving a waiting match cancels it (a draw, no stars change); an active match stays open to come back to.
+    // Leaving a waiting match cancels it (a draw, the stake given back); an active match stays open to come back to.
     socket.on('leave_match', (arg) => {
         const u = user(arg), m = match(arg);
         if (u && m && playerNumber(m, u.username) && m.status === 'waiting') finishMatch(m, 0);
@@ -332,7 +334,12 @@ io.on('connection', (socket) => {
     socket.on('End_Game', (arg) => {
         const u = user(arg), m = match(arg), n = u && m ? playerNumber(m, u.username) : 0;
         if (!n) return;
-        if (m.status !== 'over') finishMatch(m, m.player2 ? 3 - n : 0);
+        // A forfeit: the quitter's match stars go to the winner.
+        if (m.status !== 'over' && m.player2) {
+            m[`player${3 - n}_stars`] += m[`player${n}_stars`];
+            m[`player${n}_stars`] = 0;
+            finishMatch(m, 3 - n);
+        } else if (m.status !== 'over') finishMatch(m, 0);
         toUsers([m.player1, m.player2], 'End_Game_response', { gameid: m.gameid, username: u.username });
     });
 

@@ -262,10 +262,10 @@ namespace Roshambo.Networking
         {
             
 
-            // The result starts as SUCCESS, so the wait loop below exits at once and EnterMatch
-            // always runs.
+            // This player's stake for the match is sent as a star transfer; EnterMatch runs only
+            // once it succeeded.
             TransferResult result = new TransferResult();
-            result.value = TRANSFER_RESULT.SUCCESS;
+            Static.routines.StartCoroutine(TransferStars.Instance.StarTransaction(result, match.getStars(RSBE.SIDE.PLAYER)));
 
             Static.modal.ShowBlockchainProcess(Lang.Say("star_transfer_message"));
 
@@ -323,11 +323,17 @@ namespace Roshambo.Networking
                 Option opt = new Option(new string[] { Lang.Say("RETRY"), Lang.Say("CANCEL") });
                 Static.modal.ShowOption(Lang.Say("no_opponent_header"), Lang.Say("no_opponent_body"), opt);
 
-                // Blocks until a choice is made. The choice itself is not acted on here, so this
-                // only holds this coroutine until the dialog closes.
+                // Blocks until a choice is made. RETRY waits for the opponent again; CANCEL leaves
+                // the match in the active matches list.
                 while (opt.choice == 0)
                 {
                     yield return null;
+                }
+                if (opt.choice == 1)
+                {
+                    Static.modal.Close();
+                    Static.modal.ShowBlockchainProcess(Lang.Say("waiting_for_opponent"));
+                    Static.routines.StartCoroutine(ServerManager.WaitForOpponentTimeout());
                 }
             }
         }

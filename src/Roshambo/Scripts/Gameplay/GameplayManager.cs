@@ -59,6 +59,8 @@ namespace Roshambo.Scripts.Gameplay
         void OnDestroy()
         {
             instance = null;
+            // A card placed this round stopped dragging; card select needs it back after the match.
+            Static.mouseCanDrag = true;
         }
 
         void Start()
@@ -284,8 +286,10 @@ namespace Roshambo.Scripts.Gameplay
 
             if (OpponentMove != CardData.NoCard)
             {
-                //Select opponent placed card from the opponent grid by ID
-                opponentCard = opponentGrid.cardsById[opponent.move.id];
+                //Select opponent placed card from the opponent grid by ID; a move replayed on entering
+                //the match is a simulated card outside the grid (position -1), already in opponentCard
+                if (opponent.move.position >= 0)
+                    opponentCard = opponentGrid.cardsById[opponent.move.id];
                 opponentCard.setCardData(OpponentMove);
                 yield return new WaitForEndOfFrame();
                 opponentCard.showFace(true);
@@ -331,7 +335,8 @@ namespace Roshambo.Scripts.Gameplay
 
             if (opponent.move != CardData.NoCard)
             {
-                opponentGrid.cardSelection.removeCard(opponent.move.position);
+                if (opponent.move.position >= 0)
+                    opponentGrid.cardSelection.removeCard(opponent.move.position);
                 opponentCard.Burn();
             }
 
