@@ -42,7 +42,7 @@ public class MatchTests
             for (int round = 1; round <= 3; round++)
             {
                 foreach (var game in new[] { a, b })
-                    Assert.True(Game.Until(() => Regex.Matches(game.Screen(), "playerGrid/Card\\(Clone\\)/cardFace").Count == 4 - round, 10));
+                    Assert.True(Game.Until(() => CardsInHand(game) == 4 - round, 10));
                 Assert.Contains("RoundText  \"ROUND " + round + "\"", a.Screen());
                 a.Do("drag playerGrid/Card(Clone)@" + moves[round - 1].Item1 + " playerPlace");
                 Assert.True(Game.Until(() => Regex.Matches(b.Output, a.Name + " has placed Card id: -").Count == round, 10));
@@ -60,10 +60,20 @@ public class MatchTests
             Assert.True(b.Shows("ResultText  \"" + Lang.Say("YOU LOSE") + "\"", 15));
             a.Do("click ResultController.Exit");
             Assert.True(a.Shows("GameMenu/Counter/rock  \"4\""));
-            // Cards can be chosen for the next match.
-            a.Do("click GameMenuController.OpenCardSelect", "wait 0.3", "drag ROCK DropZone(Clone)@0");
-            Assert.Contains("selectionGrid/Card(Clone)/cardFace  sprite:ROCK", a.Screen());
+            ChoosesCards(a);
         }
+    }
+
+    static int CardsInHand(Game game)
+    {
+        return Regex.Matches(game.Screen(), "playerGrid/Card\\(Clone\\)/cardFace").Count;
+    }
+
+    /// <summary>Card select takes a drop: the next match's cards can be chosen.</summary>
+    static void ChoosesCards(Game game)
+    {
+        game.Do("click GameMenuController.OpenCardSelect", "wait 0.3", "drag ROCK DropZone(Clone)@0");
+        Assert.Contains("selectionGrid/Card(Clone)/cardFace  sprite:ROCK", game.Screen());
     }
 
     static string Stars(Game game)
@@ -85,7 +95,7 @@ public class MatchTests
             a.Do("drag playerGrid/Card(Clone)@0 playerPlace");
             Assert.True(Game.Until(() => b.Output.Contains(a.Name + " has placed Card id: -"), 10));
             b.Do("wait 0.5", "drag playerGrid/Card(Clone)@2 playerPlace");
-            Assert.True(Game.Until(() => Regex.Matches(a.Screen(), "playerGrid/Card\\(Clone\\)/cardFace").Count == 2, 10));
+            Assert.True(Game.Until(() => CardsInHand(a) == 2, 10));
             a.Do("drag playerGrid/Card(Clone)@0 playerPlace", "click GameplayManager.quitMatch");
             Assert.Equal(2, Regex.Matches(a.Output, a.Name + " has placed Card id: \\d").Count);
             Assert.True(a.Shows("GameMenu/GameMode"));
@@ -93,8 +103,7 @@ public class MatchTests
             // Each staked 3 of 10; the winner takes the quitter's 4 match stars to its own 2.
             Assert.Equal("7", Stars(a));
             Assert.Equal("13", Stars(b));
-            a.Do("click GameMenuController.OpenCardSelect", "wait 0.3", "drag ROCK DropZone(Clone)@0");
-            Assert.Contains("selectionGrid/Card(Clone)/cardFace  sprite:ROCK", a.Screen());
+            ChoosesCards(a);
         }
     }
 
@@ -117,7 +126,7 @@ public class MatchTests
             Assert.True(b.Shows("GameMessage/message  \"" + Lang.Say("YOU LOSE") + "\""));
             Assert.Contains("opponentGrid/Card(Clone)/cardFace  sprite:ROCK", b.Screen());
             Assert.True(a.Shows("GameMessage/message  \"" + Lang.Say("YOU WIN") + "\""));
-            Assert.True(Game.Until(() => Regex.Matches(b.Screen(), "playerGrid/Card\\(Clone\\)/cardFace").Count == 2, 10));
+            Assert.True(Game.Until(() => CardsInHand(b) == 2, 10));
             Assert.Contains("RoundText  \"ROUND 2\"", b.Screen());
             b.Do("drag playerGrid/Card(Clone)@0 playerPlace");
             Assert.True(Game.Until(() => Regex.Matches(a.Output, b.Name + " has placed Card id: -").Count == 2, 10));

@@ -334,12 +334,14 @@ io.on('connection', (socket) => {
     socket.on('End_Game', (arg) => {
         const u = user(arg), m = match(arg), n = u && m ? playerNumber(m, u.username) : 0;
         if (!n) return;
-        // A forfeit: the quitter's match stars go to the winner.
-        if (m.status !== 'over' && m.player2) {
-            m[`player${3 - n}_stars`] += m[`player${n}_stars`];
-            m[`player${n}_stars`] = 0;
-            finishMatch(m, 3 - n);
-        } else if (m.status !== 'over') finishMatch(m, 0);
+        if (m.status !== 'over') {
+            // A forfeit: the quitter's match stars go to the winner.
+            if (m.player2) {
+                m[`player${3 - n}_stars`] += m[`player${n}_stars`];
+                m[`player${n}_stars`] = 0;
+            }
+            finishMatch(m, m.player2 ? 3 - n : 0);
+        }
         toUsers([m.player1, m.player2], 'End_Game_response', { gameid: m.gameid, username: u.username });
     });
 
