@@ -42,7 +42,7 @@ public class MatchListing : MonoBehaviour
     }
 
     public void QuitMatch() {
-        ServerManager.LeaveMatch(this.id);
+        ServerManager.LeaveMatch(this.id, "End_Game");
         Destroy(gameObject);
     }
 }

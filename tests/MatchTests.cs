@@ -108,7 +108,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void Reentering_a_match_after_the_opponents_move_plays_the_round_on()
+    public void Reentering_a_match_after_the_opponents_move_plays_the_round_on_and_quitting_its_row_forfeits_it()
     {
         var (a, b) = Paired();
         using (a)
@@ -130,6 +130,16 @@ public class MatchTests
             Assert.Contains("RoundText  \"ROUND 2\"", b.Screen());
             b.Do("drag playerGrid/Card(Clone)@0 playerPlace");
             Assert.True(Game.Until(() => Regex.Matches(a.Output, b.Name + " has placed Card id: -").Count == 2, 10));
+            // Quitting from the row, after going home again, forfeits the match.
+            b.Do("click GameplayManager.GoHome", "click GameMenuController.OpenActiveMatches");
+            Assert.True(b.Shows("MatchListing(Clone)/opponentName"));
+            b.Do("click MatchListing.QuitMatch");
+            Assert.True(a.Shows("GameMenu/GameMode"));
+            b.Do("click GameMenuController.ShowGamemode", "click GameMenuController.OpenActiveMatches", "wait 0.5");
+            Assert.DoesNotContain("MatchListing(Clone)", b.Screen());
+            // Each staked 3 of 10; the winner of round 1 takes the quitter's 2 match stars to its own 4.
+            Assert.Equal("13", Stars(a));
+            Assert.Equal("7", Stars(b));
         }
     }
 
@@ -174,11 +184,12 @@ public class MatchTests
             Assert.Contains("MatchListing(Clone)/rounds  \"3\"", screen);
             game.Do("click MatchListing.QuitMatch", "wait 0.3");
             Assert.DoesNotContain("MatchListing(Clone)", game.Screen());
-            Assert.Contains("leave_match (" + game.Name + ")", Server.Log);
+            Assert.Contains("End_Game (" + game.Name + ")", Server.Log);
             // The quit match stays out of the list, and its stake comes back.
             game.Do("click GameMenuController.OpenActiveMatches", "wait 0.5");
             Assert.DoesNotContain("MatchListing(Clone)", game.Screen());
             Assert.Equal("10", Stars(game));
+            Assert.DoesNotContain("Exception", game.Output);
         }
     }
 

@@ -155,7 +155,9 @@ namespace Roshambo.Networking
             ServerManager.socket.On("End_Game_response", (s, packet, args) =>
             {
                 Debug.Log(packet);
-                Static.gameplay.Abort();
+                // A match quit from the active matches list: this game may not be in its gameplay.
+                if (Static.gameplay != null)
+                    Static.gameplay.Abort();
             });
 
             ServerManager.socket.On("server_time_response", (s, packet, args) =>
@@ -734,7 +736,8 @@ namespace Roshambo.Networking
             ServerManager.socket.Emit("activerooms", data);
         }
 
-        internal static void LeaveMatch(string gameid)
+        /// <summary>Leaves a match to come back to; with "End_Game" it quits the match, as the match screen's quit does.</summary>
+        internal static void LeaveMatch(string gameid, string leaveEvent = "leave_match")
         {
             var data = new Dictionary<string, string>()
             {
@@ -744,7 +747,7 @@ namespace Roshambo.Networking
                 { "gameid", gameid}
             };
 
-            ServerManager.socket.Emit("leave_match", data);
+            ServerManager.socket.Emit(leaveEvent, data);
         }
     }
 }
