@@ -22,7 +22,9 @@ public class BlockchainProcess : MonoBehaviour
         active = true;
         blocks.fillAmount = 0;
         message.text = messageText;
-        // Each call starts a new coroutine without stopping the previous one.
+        // A call stops the previous coroutine before it starts a new one.
+        if (process != null)
+            StopCoroutine(process);
         process = StartCoroutine(runProcess());
     }
 

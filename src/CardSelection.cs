@@ -40,14 +40,13 @@ public class CardSelection
     }
     public bool addCard(CardData card, int position)
     {
-        // The ID is recorded and the position set before the occupancy check, so a rejected add
-        // still leaves both changed.
-        SelectedCards.Add(card.id);
-        card.position = position;
+        // An occupied position refuses the add before the ID is recorded or the position set.
         if (cards[position] != null)
         {
             return false;
         }
+        SelectedCards.Add(card.id);
+        card.position = position;
         cards[position] = card;
         card.Select(position);
         Count++;
@@ -66,7 +65,12 @@ public class CardSelection
 
     public void Clear()
     {
-        // Drops the cards without deselecting them or removing their IDs from SelectedCards.
+        // Deselects the cards and removes their IDs from SelectedCards, then drops them.
+        foreach (CardData card in cards)
+        {
+            if (card != null)
+                removeCard(card.position);
+        }
         cards = new CardData[RSBE.cardGridSize];
         Count = 0;
     }
@@ -91,6 +95,8 @@ public class CardSelection
                 // non-negative.
                 CardData card = new CardData((i + 1) * -10, RSBE.TYPE.NONE, "placeholder");
                 PlaceholderSelection.addCard(card, i);
+                // Dummy cards are not chosen cards, so their IDs do not stay in SelectedCards.
+                SelectedCards.Remove(card.id);
             }
         }
         return PlaceholderSelection;

@@ -30,8 +30,8 @@ public class Modal : MonoBehaviour
     }
     private void RevealPrompt()
     {
-        // The canvas is bound to whichever camera is rendering at reveal time.
-        canvas.worldCamera = Camera.current;
+        // The canvas is bound to the scene's main camera; no camera is rendering at reveal time.
+        canvas.worldCamera = Camera.main;
         Prompt.SetActive(true);
         gameObject.SetActive(true);
     }

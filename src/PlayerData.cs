@@ -49,6 +49,7 @@ public class PlayerData
         nextCardSelection.assignToMatch(matchID);
         CardSelectionsByMatchID[matchID] = nextCardSelection;
         nextCardSelection = new CardSelection();
+        CardSelectionsByMatchID[NEXT_MATCH] = nextCardSelection;
     }
 
     public void resetStock()

@@ -112,12 +112,12 @@ public class RegisterMenu : MonoBehaviour
         StartCoroutine(WaitForWalletAndRegister());
     }
     /// <summary>
-    /// Runs off the main thread, so it must not touch Unity objects; aborting clears the partly
-    /// created wallet values.
+    /// Runs off the main thread, so it must not touch Unity objects: the password is read before
+    /// the thread starts and handed in. Aborting clears the partly created wallet values.
     /// </summary>
-    private void createWallet() {
+    private void createWallet(object walletPassword) {
         try  {
-            WalletManager.CreateAccount(password.text);
+            WalletManager.CreateAccount((string)walletPassword);
         } catch(System.Threading.ThreadAbortException) {
             Static.walletAddress = null;
             Static.privateKey = null;
@@ -141,7 +141,7 @@ public class RegisterMenu : MonoBehaviour
         // A wallet is created when there is no address yet: empty, or null after an aborted
         // creation.
         if(string.IsNullOrEmpty(Static.walletAddress)) {
-            walletCreation.Start();
+            walletCreation.Start(password.text);
             ShowValidationMessage(Lang.Say("creating_wallet"));
 
             // Waits frame by frame until the worker thread finishes.
@@ -171,7 +171,7 @@ public class RegisterMenu : MonoBehaviour
         {
             Debug.Log("Response: " + jsonResponse["message"]);
             // A 201 counts as success only with this exact message; another message with status
-            // 400 shows the server's text.
+            // 400 shows the server's text, and any other fails the registration.
             if (jsonResponse["message"] == "Signup Successful")
             {
                 ShowValidationMessage(Lang.Say("reg_new_wallet_success"));
@@ -184,6 +184,12 @@ public class RegisterMenu : MonoBehaviour
             else if(jsonResponse["status"] == 400)
             {
                 ShowValidationMessage(jsonResponse["response"]["message"]);
+                spinner.Stop();
+                registerButton.gameObject.SetActive(true);
+            }
+            else
+            {
+                ShowValidationMessage(Lang.Say("reg_failed"));
                 spinner.Stop();
                 registerButton.gameObject.SetActive(true);
             }

@@ -59,7 +59,8 @@ public sealed class Game : IDisposable
     public readonly string Data;
     public string Name;
 
-    public Game(string data = null)
+    /// <summary>timeZone: the game's machine's zone, such as "Asia/Tokyo"; UTC when null.</summary>
+    public Game(string data = null, string timeZone = null)
     {
         Data = data ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
         var info = new ProcessStartInfo("mono", $"Example.exe --server {Server.Url} --data {Data}")
@@ -67,6 +68,8 @@ public sealed class Game : IDisposable
             WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false,
             RedirectStandardInput = true, RedirectStandardOutput = true
         };
+        if (timeZone != null)
+            info.EnvironmentVariables["TZ"] = timeZone;
         process = Process.Start(info);
         process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
         process.BeginOutputReadLine();
@@ -74,9 +77,9 @@ public sealed class Game : IDisposable
     }
 
     /// <summary>A new user, registered with a new wallet through the form, on the game menu.</summary>
-    public static Game Registered(string password = "secret1")
+    public static Game Registered(string password = "secret1", string timeZone = null)
     {
-        var game = new Game();
+        var game = new Game(null, timeZone);
         game.Name = "player" + Process.GetCurrentProcess().Id % 1000 + "x" + ++users;
         game.Do("click MainMenuController.OpenRegistration false", "click Modal.ChooseOption 2", "click Modal.Close",
             "type RegisterMenu/username " + game.Name, "type RegisterMenu/email " + game.Name + "@example.com",

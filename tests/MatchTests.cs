@@ -14,10 +14,10 @@ public class MatchTests
         return game;
     }
 
-    /// <summary>Two games in one match's gameplay, the first one waiting when the second asks.</summary>
+    /// <summary>Two games in one match's gameplay: the first waits when the second, on a clock 9 hours ahead of UTC, asks.</summary>
     static (Game, Game) Paired()
     {
-        var second = Game.Registered();
+        var second = Game.Registered(timeZone: "Asia/Tokyo");
         second.SelectCards();
         var first = Waiting();
         second.Do("click GameMenuController.NewMatchPressed", "click GameMenuController.PublicMatchPressed");
@@ -36,7 +36,8 @@ public class MatchTests
             Assert.Contains("Pos Array 100010001", a.Output);
             var screen = b.Screen();
             Assert.Equal(3, Regex.Matches(screen, "opponentGrid/Card\\(Clone\\)/cardBack").Count);
-            Assert.Matches("countdownClock  \"0:[0-3][0-9]\"", screen);
+            // The round's 30 s count down on the server's clock, whatever the game's time zone.
+            Assert.Matches("countdownClock  \"0:[1-3][0-9]\"", screen);
             // ROCK beats SCISSORS, PAPER beats ROCK, SCISSORS beat PAPER: the first player wins each round.
             var moves = new[] { ("0", "2", "SCISSORS"), ("0", "0", "ROCK"), ("0", "0", "PAPER") };
             for (int round = 1; round <= 3; round++)

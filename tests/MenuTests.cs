@@ -1,4 +1,6 @@
+using System.Collections.Specialized;
 using System.IO;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -179,6 +181,17 @@ public class MenuTests
             game.Do("click Menu.OpenModalMenu", "click ModalMenu.LogOutPressed");
             Assert.True(game.Shows("MainMenu/LogRegWindow/Main"));
             Assert.Contains("logoff (" + game.Name + ")", Server.Log);
+            // Another account signs in on the same game: the player is that account's.
+            var other = game.Name + "b";
+            new WebClient().UploadValues(Server.Url + "/app/register/createUser", new NameValueCollection
+            {
+                { "username", other }, { "email", other + "@example.com" }, { "publickey", "0x" + other }, { "password", Hasher.Hash("secret2") }
+            });
+            game.Do("click MainMenuController.ShowMenu LoginMenu", "type LoginMenu/email " + other + "@example.com",
+                "type LoginMenu/password secret2", "click LoginMenu.LoginPressed", "click Modal.ChooseOption 2", "click Modal.Close");
+            Assert.True(game.Shows("GameMenu/Counter"));
+            game.Do("key BackQuote", "wait 0.1");
+            Assert.Contains("[player, Player " + other + " ", game.Screen());
         }
     }
 

@@ -28,9 +28,13 @@ public class RuleTests
         var selection = new CardSelection();
         var rock = new CardData(101, TYPE.ROCK, "p");
         Assert.True(selection.addCard(rock, 4));
-        Assert.False(selection.addCard(new CardData(102, TYPE.PAPER, "p"), 4));
+        var paper = new CardData(102, TYPE.PAPER, "p");
+        Assert.False(selection.addCard(paper, 4));
         Assert.Same(rock, selection.cards[4]);
         Assert.Equal(1, selection.Count);
+        // The refused card is neither recorded as selected nor moved.
+        Assert.DoesNotContain(102, CardSelection.SelectedCards);
+        Assert.Equal(-1, paper.position);
         Assert.Same(rock, selection.removeCard(4));
         Assert.Equal(-1, rock.position);
         Assert.Equal(0, selection.Count);
@@ -42,7 +46,7 @@ public class RuleTests
         var player = new PlayerData("p");
         player.AddCard(new CardData(1, TYPE.ROCK, "p"));
         player.AddCard(new CardData(2, TYPE.ROCK, "p"));
-        var selection = new CardSelection();
+        var selection = player.nextCardSelection;
         Assert.True(player.AutoSelectCard(TYPE.ROCK, 0, selection));
         Assert.Equal(1, selection.cards[0].id);
         Assert.Equal(0, selection.cards[0].position);
@@ -50,6 +54,10 @@ public class RuleTests
         Assert.False(player.AutoSelectCard(TYPE.PAPER, 1, selection));
         Assert.Null(selection.cards[1]);
         Assert.Equal(2, player.stock[TYPE.ROCK].Single().id);
+        // Bound to a match, the layout is no longer the one the next_match key gives.
+        player.assignNextCardsToMatch("m1");
+        Assert.Same(selection, player.CardSelectionsByMatchID["m1"]);
+        Assert.Same(player.nextCardSelection, player.CardSelectionsByMatchID[PlayerData.NEXT_MATCH]);
     }
 
     [Fact]

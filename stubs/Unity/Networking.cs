@@ -22,6 +22,8 @@ namespace UnityEngine.Networking
         public string text { get; internal set; } = "";
     }
 
+    public class DownloadHandlerBuffer : DownloadHandler { }
+
     /// <summary>Decodes nothing: its texture is blank.</summary>
     public class DownloadHandlerTexture : DownloadHandler
     {
@@ -49,14 +51,15 @@ namespace UnityEngine.Networking
             this.form = form;
         }
 
-        public DownloadHandler downloadHandler { get; internal set; } = new DownloadHandler();
+        /// <summary>Get and Post come with a buffer; Delete comes with none, as in the engine.</summary>
+        public DownloadHandler downloadHandler { get; set; } = new DownloadHandlerBuffer();
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null);
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, "DELETE", null);
+        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, "DELETE", null) { downloadHandler = null };
         /// <summary>Sent as application/x-www-form-urlencoded.</summary>
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields) => new UnityWebRequest(uri, "POST", new List<KeyValuePair<string, string>>(formFields));
         public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, "POST", formData.fields);
@@ -83,7 +86,7 @@ namespace UnityEngine.Networking
                 }
                 using (var response = await client.SendAsync(request))
                 {
-                    downloadHandler.text = Encoding.UTF8.GetString(await response.Content.ReadAsByteArrayAsync());
+                    if (downloadHandler != null) downloadHandler.text = Encoding.UTF8.GetString(await response.Content.ReadAsByteArrayAsync());
                     responseCode = (long)response.StatusCode;
                     if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
                 }

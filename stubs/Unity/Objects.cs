@@ -278,7 +278,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => main;
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
     }
 

@@ -169,7 +169,8 @@ namespace Roshambo.Networking
                 // The offset is local UTC minus server time, so ServerTime subtracts it. For
                 // example, a local clock 3 s ahead gives an offset of +3 s, and ServerTime then
                 // returns local time minus 3 s.
-                Static.serverTimeOffset = DateTime.UtcNow - DateTime.Parse(data["date"] as string);
+                // The server's date is in UTC, so it is read as UTC, not converted to local time.
+                Static.serverTimeOffset = DateTime.UtcNow - DateTime.Parse(data["date"] as string, null, System.Globalization.DateTimeStyles.AdjustToUniversal);
 
                 Debug.Log($"Server time offset{Static.serverTimeOffset}");
             });
@@ -508,8 +509,10 @@ namespace Roshambo.Networking
 
 
             // The reset data travels in request headers of a DELETE request; the postData
-            // dictionary built above is not sent.
+            // dictionary built above is not sent. A DELETE request has no download handler of its
+            // own, so one is set to read the answer.
             UnityWebRequest req = UnityWebRequest.Delete(API.API.RESET_PASSWORD);
+            req.downloadHandler = new DownloadHandlerBuffer();
             req.SetRequestHeader("key", code);
             req.SetRequestHeader("newPass", newPassword);
             req.SetRequestHeader("email", email);
@@ -592,9 +595,9 @@ namespace Roshambo.Networking
 
         public static void LoadPlayer(Dictionary<string, object> data)
         {
-            // An existing PlayerData is reused and its stock reset, so references held elsewhere
-            // stay valid across reloads.
-            PlayerData newData = Static.playerData == null? new PlayerData(data["username"] as string) : Static.playerData;
+            // An existing PlayerData of the same user is reused and its stock reset, so references
+            // held elsewhere stay valid across reloads; another user gets a new one.
+            PlayerData newData = Static.playerData == null || Static.playerData.username != data["username"] as string ? new PlayerData(data["username"] as string) : Static.playerData;
 
             Static.username = data["username"] as string;
             Static.email = data["email"] as string;

@@ -37,10 +37,11 @@ namespace Roshambo.Scripts.Gameplay
             if (activated && !self.hasPlaced)
             {
                 // Once the human player has placed, the move is pulled to between an eighth and a
-                // quarter of a round from now, but never later than the planned time. The flag is
-                // never set, so this re-rolls every frame.
+                // quarter of a round from now, but never later than the planned time. The flag makes
+                // this roll once.
                 if (!playersMovedFlag && gm.player.hasPlaced)
                 {
+                    playersMovedFlag = true;
                     int moveTime = ((int)gm.remainingTime) - Random.Range(eightRound, quarterRound);
                     makeMoveTime = Mathf.Max(moveTime, makeMoveTime);
                 }

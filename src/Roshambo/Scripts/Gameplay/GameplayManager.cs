@@ -59,6 +59,7 @@ namespace Roshambo.Scripts.Gameplay
         void OnDestroy()
         {
             instance = null;
+            OnDestory();
             // A card placed this round stopped dragging; card select needs it back after the match.
             Static.mouseCanDrag = true;
         }
@@ -135,6 +136,7 @@ namespace Roshambo.Scripts.Gameplay
             {
                 playerGrid.cardSelection = selectionDictionary[match.id] = Static.playerData.nextCardSelection;
                 Static.playerData.nextCardSelection = new CardSelection();
+                selectionDictionary[PlayerData.NEXT_MATCH] = Static.playerData.nextCardSelection;
             }
         }
 
