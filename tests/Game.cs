@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -38,6 +39,15 @@ public sealed class Server : IDisposable
     }
 
     public static string Log { get { lock (log) return log.ToString(); } }
+
+    /// <summary>Signs a user up straight through the server's REST API; password is the hash the game would send.</summary>
+    public static void CreateUser(string username, string publickey, string password)
+    {
+        new WebClient().UploadValues(Url + "/app/register/createUser", new NameValueCollection
+        {
+            { "username", username }, { "email", username + "@example.com" }, { "publickey", publickey }, { "password", password }
+        });
+    }
 
     public void Dispose()
     {

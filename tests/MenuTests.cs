@@ -1,6 +1,4 @@
-using System.Collections.Specialized;
 using System.IO;
-using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -183,10 +181,7 @@ public class MenuTests
             Assert.Contains("logoff (" + game.Name + ")", Server.Log);
             // Another account signs in on the same game: the player is that account's.
             var other = game.Name + "b";
-            new WebClient().UploadValues(Server.Url + "/app/register/createUser", new NameValueCollection
-            {
-                { "username", other }, { "email", other + "@example.com" }, { "publickey", "0x" + other }, { "password", Hasher.Hash("secret2") }
-            });
+            Server.CreateUser(other, "0x" + other, Hasher.Hash("secret2"));
             game.Do("click MainMenuController.ShowMenu LoginMenu", "type LoginMenu/email " + other + "@example.com",
                 "type LoginMenu/password secret2", "click LoginMenu.LoginPressed", "click Modal.ChooseOption 2", "click Modal.Close");
             Assert.True(game.Shows("GameMenu/Counter"));

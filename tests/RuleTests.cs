@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Roshambo.Blockchain;
 using Roshambo.Networking;
 using UnityEngine;
@@ -127,10 +125,7 @@ public class RuleTests
     public void CardFunctions_reads_the_card_supply_from_the_chain_on_start()
     {
         var key = Nethereum.Signer.EthECKey.GenerateKey();
-        new WebClient().UploadValues(Server.Url + "/app/register/createUser", new NameValueCollection
-        {
-            { "username", "supply" }, { "email", "supply@example.com" }, { "publickey", key.GetPublicAddress() }, { "password", "00" }
-        });
+        Server.CreateUser("supply", key.GetPublicAddress(), "00");
         new GameObject("CardFunctions").AddComponent<CardFunctions>();
         Assert.True(Runner.RunUntil(() => CardFunctions.EachSupply == 1000 && CardFunctions.minted.Values.All(n => n >= 5), 15));
         Assert.Equal(1000 - CardFunctions.minted[TYPE.PAPER], CardFunctions.getTotalSupply(TYPE.PAPER));
