@@ -15,13 +15,13 @@ namespace Roshambo.Networking.API
 
         public static readonly string CREATE_USER = Static.serverUrl + "/app/register/createUser";
 
-        public static readonly string MARKET_ALL_ITMES = Static.serverUrl + "/app/bidding/getallItems";
+        public static readonly string MARKET_ALL_ITEMS = Static.serverUrl + "/app/bidding/getallItems";
 
         public static readonly string MARKET_SELL = Static.serverUrl + "/app/bidding/sellitem";
 
         public static readonly string MARKET_BUY = Static.serverUrl + "/app/bidding/buyitem";
 
-        public static readonly string REPLENSISH = Static.serverUrl + "/app/replenish";
+        public static readonly string REPLENISH = Static.serverUrl + "/app/replenish";
 
         static readonly string user_data = Static.serverUrl + "/app/";
 

@@ -443,7 +443,7 @@ namespace Roshambo.Networking
                 { "publickey", Static.walletAddress }
                 
             };
-            UnityWebRequest req = UnityWebRequest.Post(API.API.REPLENSISH, postData);
+            UnityWebRequest req = UnityWebRequest.Post(API.API.REPLENISH, postData);
             yield return req.SendWebRequest();
 
             if (req.isHttpError)

@@ -13,7 +13,7 @@ namespace Roshambo.Scripts.Gameplay
 
         int halfRound;
         int quarterRound;
-        int eightRound;
+        int eighthRound;
 
         bool activated = false;
 
@@ -26,7 +26,7 @@ namespace Roshambo.Scripts.Gameplay
             // time in 8 to 21 (Random.Range on ints excludes the upper bound).
             halfRound = gm.match.roundLength / 2;
             quarterRound    = halfRound / 2;
-            eightRound      = quarterRound / 2;
+            eighthRound     = quarterRound / 2;
             makeMoveTime = halfRound + Random.Range(-quarterRound, quarterRound);
             Debug.Log(string.Format("Make move time {0}", makeMoveTime));
         }
@@ -42,7 +42,7 @@ namespace Roshambo.Scripts.Gameplay
                 if (!playersMovedFlag && gm.player.hasPlaced)
                 {
                     playersMovedFlag = true;
-                    int moveTime = ((int)gm.remainingTime) - Random.Range(eightRound, quarterRound);
+                    int moveTime = ((int)gm.remainingTime) - Random.Range(eighthRound, quarterRound);
                     makeMoveTime = Mathf.Max(moveTime, makeMoveTime);
                 }
 

@@ -59,7 +59,7 @@ namespace Roshambo.Scripts.Gameplay
         void OnDestroy()
         {
             instance = null;
-            OnDestory();
+            ClearGameplay();
             // A card placed this round stopped dragging; card select needs it back after the match.
             Static.mouseCanDrag = true;
         }
@@ -71,7 +71,7 @@ namespace Roshambo.Scripts.Gameplay
             Static.currentMatch.RoundsTest();
         }
 
-        void OnDestory()
+        void ClearGameplay()
         {
             Static.gameplay = null;
         }
@@ -190,7 +190,7 @@ namespace Roshambo.Scripts.Gameplay
         }
 
         /// <summary>
-        /// This should say this Has to be set before the timer is started and *after* player selection is set
+        /// Has to be set before the timer is started and *after* player selection is set
         /// </summary>
         public void LoadOpponent()
         {
