@@ -144,7 +144,7 @@ public class CardSelection
         bool[] layout = new bool[RSBE.cardGridSize];
         for (int i = 0; i < RSBE.cardGridSize; i++)
         {
-            layout[i] = cards[i] == null ? false : true;
+            layout[i] = cards[i] != null;
         }
         return layout;
     }

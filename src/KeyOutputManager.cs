@@ -113,6 +113,6 @@ public class KeyOutputManager : MonoBehaviour
     {
         UTools.Clipboard = field.text;
         // The prefab spawns under the clicked field as copy feedback and destroys itself.
-        GameObject newClipboard = Instantiate(clipboardPrefab, field.transform);
+        Instantiate(clipboardPrefab, field.transform);
     }
 }

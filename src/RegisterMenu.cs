@@ -72,8 +72,7 @@ public class RegisterMenu : MonoBehaviour
             if (email.text.Length > 0)
             {
                 if (UTools.IsValidEmail(email.text)) {
-                    // The minimum length here is a fixed 5, not the RSBE constant that login uses.
-                    if (password.text.Length >= 5)
+                    if (password.text.Length >= RSBE.PASSWORD_MIN_LENGTH)
                     {
                         if (password.text == passwordRepeat.text)
                         {

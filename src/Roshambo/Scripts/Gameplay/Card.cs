@@ -68,7 +68,7 @@ namespace Roshambo.Scripts.Gameplay
         IEnumerator AnimatedFlipRoutine()
         {
             // Saves the starting scale so it can be restored exactly after the squash.
-            Vector3 scale = 1 * this.transform.localScale;
+            Vector3 scale = this.transform.localScale;
             float perspectiveFactor = 0.10f;
 
             // Squashes the x scale to 10% to look like an edge-on card, swaps the face at that

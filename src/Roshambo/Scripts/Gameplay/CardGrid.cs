@@ -99,7 +99,7 @@ namespace Roshambo.Scripts.Gameplay
                 {
                     var newCardObject = Instantiate(cardPrefab, transform);
                     newCardObject.setCardData(cardData);
-                    cardsById.Add((int) newCardObject.data.id, newCardObject);
+                    cardsById.Add(newCardObject.data.id, newCardObject);
                     CardList.Add(newCardObject);
                     newCardObject.transform.localPosition = pos;
                     newCardObject.transform.localScale =
