@@ -134,9 +134,8 @@ namespace Roshambo.Scripts.Gameplay
             }
             else
             {
-                playerGrid.cardSelection = selectionDictionary[match.id] = Static.playerData.nextCardSelection;
-                Static.playerData.nextCardSelection = new CardSelection();
-                selectionDictionary[PlayerData.NEXT_MATCH] = Static.playerData.nextCardSelection;
+                Static.playerData.assignNextCardsToMatch(match.id);
+                playerGrid.cardSelection = selectionDictionary[match.id];
             }
         }
 
